@@ -484,7 +484,7 @@ namespace brabeRex.Android.Activities
             var fileUri = global::Android.Net.Uri.FromFile(new File(filePath));
             // When offline, a copy from an earlier download is opened; with no copy, the user is
             // told the file is unavailable.
-            if (NetworkService.Status == NetworkStatus.Offline)
+            if (NetworkService.Status == NetworkStatus.NotReachable)
             {
                 if (System.IO.File.Exists(filePath))
                 {

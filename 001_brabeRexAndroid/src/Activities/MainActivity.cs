@@ -41,7 +41,6 @@ using IUiCommands = brabeRex.Core.Interfaces.IUiCommands;
 using Manifest = Android.Manifest;
 using Math = System.Math;
 using Path = System.IO.Path;
-using PdfDocument = Android.Graphics.Pdf.PdfDocument;
 using Uri = Android.Net.Uri;
 using View = Android.Views.View;
 using WebView = Android.Webkit.WebView;
@@ -383,7 +382,7 @@ namespace brabeRex.Android.Activities
                         return true;
                     }
 
-                    if (NetworkService.Status == NetworkStatus.NetworkDisconnected)
+                    if (NetworkService.Status == NetworkStatus.NotReachable)
                     {
                         ShowAlert(GetString(Resource.String.no_internet), GetString(Resource.String.no_internet_documents), null);
                         return true;
@@ -462,7 +461,7 @@ namespace brabeRex.Android.Activities
             // Bundled asset pages open even when offline. Every other URL needs a network
             // connection and must not be empty.
             if ((!String.IsNullOrEmpty(url) && url.StartsWith("file:///android_asset/")) ||
-                NetworkService.Status != NetworkStatus.NetworkDisconnected && !String.IsNullOrEmpty(url))
+                NetworkService.Status != NetworkStatus.NotReachable && !String.IsNullOrEmpty(url))
             {
                 // Web URLs are probed first. A result of 1 opens the page, and any other result
                 // opens the error page instead. The continuation runs on a background thread,

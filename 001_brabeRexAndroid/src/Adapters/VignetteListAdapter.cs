@@ -14,7 +14,6 @@ using System.Text;
 using Android.Content;
 using Android.Support.V4.App;
 using Android.Support.V7.App;
-using Android.Bluetooth;
 using Android.Support.V4.Content;
 using Android.Support.V4.Widget;
 using System.Globalization;

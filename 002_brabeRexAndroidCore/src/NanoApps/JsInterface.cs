@@ -9,6 +9,7 @@ namespace brabeRex.Android.Core.NanoApps
     using global::Android.Webkit;
 
     using brabeRex.Core.Enums;
+    using brabeRex.Core.Helpers;
     using brabeRex.Core.Interfaces;
 
     using Java.Interop;
@@ -214,13 +215,32 @@ namespace brabeRex.Android.Core.NanoApps
         [JavascriptInterface]
         public void confirmationAlert(string title, string text, string onConfirm, string onCancel)
         {
-            this.Commands.ProcessConfirmationAlertAsync(global::Android.Text.Html.FromHtml(title).ToString(), global::Android.Text.Html.FromHtml(text).ToString(), onConfirm, onCancel, (javascript) =>
+            this.Commands.ProcessConfirmationAlertAsync(global::Android.Text.Html.FromHtml(title).ToString(), global::Android.Text.Html.FromHtml(text).ToString(), onConfirm, onCancel, this.LoadJavascript);
+        }
+
+        [Export]
+        [JavascriptInterface]
+        public void showDatePicker(string date, string minDate, string maxDate, string callbackFunctionName)
+        {
+            DateTimeHelper.TryConvertUnknownDateToDateTime(date, out var dateTime, out var culture);
+            DateTimeHelper.TryConvertUnknownDateToDateTime(minDate, out var minDateTime, out _);
+            DateTimeHelper.TryConvertUnknownDateToDateTime(maxDate, out var maxDateTime, out _);
+            this.Commands.ShowDatePicker(dateTime, minDateTime, maxDateTime, callbackFunctionName, culture, this.LoadJavascript);
+        }
+
+        [Export]
+        [JavascriptInterface]
+        public void downloadPDF(string fileName, string url)
+        {
+            this.Commands.DownloadPDF(fileName, url);
+        }
+
+        private void LoadJavascript(string javascript)
+        {
+            (this.Commands.GetContext() as global::Android.App.Activity).RunOnUiThread(() =>
             {
-                (this.Commands.GetContext() as global::Android.App.Activity).RunOnUiThread(() =>
-                {
-                    this.WebView.LoadUrl(javascript);
-                    this.WebView.ClearFocus();
-                });
+                this.WebView.LoadUrl(javascript);
+                this.WebView.ClearFocus();
             });
         }
 

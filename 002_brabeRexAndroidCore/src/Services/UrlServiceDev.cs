@@ -137,7 +137,7 @@ namespace brabeRex.Android.Core.Services
 
             if (!BaseUrl.ContainsKey(tn ?? string.Empty))
             {
-                if (NetworkService.Status != NetworkStatus.None)
+                if (NetworkService.Status != NetworkStatus.NotReachable)
                 {
                     try
                     {
