@@ -59,7 +59,7 @@ namespace Android.App
                 Kill();
                 Errors.Clear();
                 Intents.Clear();
-                AppDir = Path.GetDirectoryName(app.Location);
+                AppDir = Path.GetDirectoryName(new System.Uri(app.CodeBase).LocalPath);
                 Manifest = XDocument.Load(Path.Combine(AppDir, "Properties", "AndroidManifest.xml"));
                 Resources = new Resources(app, AppDir);
                 Resources.DisplayMetrics.Density = 2.625f;

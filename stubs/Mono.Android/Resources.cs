@@ -87,7 +87,7 @@ namespace Android.Content.Res
         /// <summary>"type/name" of an id, as the designer names it.</summary>
         public string NameOf(int id) => names.TryGetValue(id, out var name) ? name : null;
 
-        internal int IdOf(string reference)
+        public int IdOf(string reference)
         {
             var key = reference.TrimStart('@', '+').Replace('.', '_');
             return ids.TryGetValue(key, out var id) ? id : throw new NotFoundException("Resource " + reference);
@@ -124,7 +124,8 @@ namespace Android.Content.Res
 
         public bool GetBoolean(int id) => bool.Parse(Value(id).Value.Trim());
 
-        public string[] GetStringArray(int id) => Value(id).Elements("item").Select(i => Text(i.Value)).ToArray();
+        public string[] GetStringArray(int id) => Value(id).Elements("item")
+            .Select(i => i.Value.StartsWith("@string/") ? GetString(IdOf(i.Value)) : Text(i.Value)).ToArray();
 
         public TypedArray ObtainTypedArray(int id) => new TypedArray(this, Value(id).Elements("item").Select(i => i.Value.Trim()).ToArray());
 

@@ -42,7 +42,7 @@ namespace Android.Views
 
         public Context Context { get; }
         public Resources Resources => Context.Resources;
-        public int Id { get; set; }
+        public int Id { get; set; } = -1;
         public ViewStates Visibility { get; set; }
         public Java.Lang.Object Tag { get; set; }
         public bool Pressed { get; set; }
@@ -67,7 +67,7 @@ namespace Android.Views
 
         public void ClearFocus() { }
 
-        public virtual View FindViewById(int id) => Id == id ? this : null;
+        public virtual View FindViewById(int id) => Id == id && id != -1 ? this : null;
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
     }
 

@@ -232,9 +232,8 @@ namespace brabeRex.Android.Activities
         {
             navMenuIcons = Resources.ObtainTypedArray(Resource.Array.nav_drawer_icons);
             NavDrawerItems.Clear();
-            // The drawer position does not equal the array index. Entry 4 appears only when the
-            // new change-vignette flow is on, and entry 6 is never added. Both arrays need at
-            // least nine entries.
+            // The drawer position does not equal the array index: entry 4 appears only when the
+            // new change-vignette flow is on. Both arrays need at least nine entries.
             NavDrawerItems.Add(new NavDrawerItem(navMenuTitles[0], navMenuIcons.GetResourceId(0, -1)));
             NavDrawerItems.Add(new NavDrawerItem(navMenuTitles[1], navMenuIcons.GetResourceId(1, -1)));
             NavDrawerItems.Add(new NavDrawerItem(navMenuTitles[2], navMenuIcons.GetResourceId(2, -1)));
@@ -244,6 +243,7 @@ namespace brabeRex.Android.Activities
             if (User.GetNewChangeVignetteFlow())
                 NavDrawerItems.Add(new NavDrawerItem(navMenuTitles[4], navMenuIcons.GetResourceId(4, -1)));
             NavDrawerItems.Add(new NavDrawerItem(navMenuTitles[5], navMenuIcons.GetResourceId(5, -1)));
+            NavDrawerItems.Add(new NavDrawerItem(navMenuTitles[6], navMenuIcons.GetResourceId(6, -1)));
             NavDrawerItems.Add(new NavDrawerItem(navMenuTitles[7], navMenuIcons.GetResourceId(7, -1)));
             NavDrawerItems.Add(new NavDrawerItem(navMenuTitles[8], navMenuIcons.GetResourceId(8, -1)));
             // The typed array is recycled after use, so it is obtained again on each refresh
