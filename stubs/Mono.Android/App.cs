@@ -118,8 +118,7 @@ namespace Android.App
             IContextMenuContextMenuInfo info = null;
             if (target is AdapterView list && row != null)
             {
-                var position = list.IndexOfChild(row);
-                info = new AdapterView.AdapterContextMenuInfo(row, position, list.Adapter.GetItemId(position));
+                info = new AdapterView.AdapterContextMenuInfo(list.IndexOfChild(row));
             }
             var menu = new ContextMenu(this, info);
             OnCreateContextMenu(menu, target, info);

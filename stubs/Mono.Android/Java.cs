@@ -19,14 +19,12 @@ namespace Java.Lang
         private readonly Type type;
         public Class(Type type) { this.type = type; }
         public string SimpleName => type.Name;
-        public string Name => type.FullName;
     }
 
     public class Integer : Object
     {
         private readonly int value;
         public Integer(int value) { this.value = value; }
-        public int IntValue() => value;
         public override string ToString() => value.ToString(CultureInfo.InvariantCulture);
     }
 
@@ -59,7 +57,6 @@ namespace Java.IO
         public File(string path) { Path = path; }
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public string Name => System.IO.Path.GetFileName(Path);
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
         public string[] List() => System.IO.Directory.Exists(Path)
             ? System.IO.Directory.GetFileSystemEntries(Path).Select(System.IO.Path.GetFileName).ToArray()
@@ -80,7 +77,6 @@ namespace Java.Util
             .Where(c => c.Name.Length > 0)
             .Select(c => new Locale(c.TwoLetterISOLanguageName, c.IsNeutralCulture ? "" : new RegionInfo(c.Name).TwoLetterISORegionName))
             .ToArray();
-        public override string ToString() => Country.Length > 0 ? $"{Language}_{Country}" : Language;
     }
 
     public enum CalendarField { Year = 1, Month = 2, DayOfMonth = 5, HourOfDay = 11, Minute = 12 }
@@ -107,8 +103,6 @@ namespace Java.Util
         public static Calendar GetInstance(TimeZone zone) => new Calendar(DateTime.Now);
 
         public void Set(CalendarField field, int value) => fields[field] = value;
-
-        public int Get(CalendarField field) => fields[field];
 
         public DateTime ToDateTime() => new DateTime(fields[CalendarField.Year], 1, 1)
             .AddMonths(fields[CalendarField.Month]).AddDays(fields[CalendarField.DayOfMonth] - 1)

@@ -55,7 +55,7 @@ namespace Android.OS
 
     public interface IBinder { }
 
-    public enum BuildVersionCodes { Honeycomb = 11, HoneycombMr1 = 12, HoneycombMr2 = 13, Kitkat = 19, Lollipop = 21, P = 28 }
+    public enum BuildVersionCodes { Honeycomb = 11, HoneycombMr2 = 13, Lollipop = 21 }
 
     public static class Build
     {

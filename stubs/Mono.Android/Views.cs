@@ -17,7 +17,7 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
     [Flags]
-    public enum GravityFlags { Left = 3, Start = 8388611 }
+    public enum GravityFlags { Start = 8388611 }
 
     [Flags]
     public enum SoftInput { AdjustResize = 16, AdjustPan = 32 }
@@ -80,7 +80,6 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public int Width { get; set; } = -1;
-            public int Height { get; set; } = -2;
         }
 
         public IReadOnlyList<View> Children => children;
@@ -315,19 +314,14 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
-            public AdapterView Parent { get; }
-            public View View { get; }
+            public ItemClickEventArgs(int position) { Position = position; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class AdapterContextMenuInfo : Java.Lang.Object, IContextMenuContextMenuInfo
         {
-            public AdapterContextMenuInfo(View targetView, int position, long id) { TargetView = targetView; Position = position; Id = id; }
-            public View TargetView { get; }
+            public AdapterContextMenuInfo(int position) { Position = position; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
@@ -352,7 +346,7 @@ namespace Android.Widget
 
         public virtual bool PerformItemClick(View view, int position, long id)
         {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(position));
             return ItemClick != null;
         }
     }

@@ -14,7 +14,7 @@ namespace Android.Webkit
     [AttributeUsage(AttributeTargets.Method)]
     public class JavascriptInterfaceAttribute : Attribute { }
 
-    public enum ClientError { Unknown = -1, HostLookup = -2, Connect = -6, FileNotFound = -14 }
+    public enum ClientError { Connect = -6, FileNotFound = -14 }
 
     public class WebSettings : Java.Lang.Object
     {

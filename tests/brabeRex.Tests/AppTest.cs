@@ -94,15 +94,27 @@ namespace brabeRex.Tests
             Settle();
         }
 
-        /// <summary>Puts vignettes into the database as a page does, through the bridge, and goes home.</summary>
-        protected static void AddVignettes(params string[] rows)
+        protected static void OpenWeb()
         {
             Tap(Resource.Id.btnMessage);
             WaitFor<WebActivity>();
+        }
+
+        /// <summary>Stores vignettes as a page does, through the bridge of the open web screen.</summary>
+        protected static string Insert(params string[] rows)
+        {
             var token = Bridge.connectSync();
             Bridge.executeQuerySync(token, CreateVignettes);
             foreach (var row in rows)
                 Assert.Equal("OK", Bridge.executeQuerySync(token, "insert into braberexDB (VignetteId, VignetteType, LicensePlateNumber, Price, ValidityStart, ValidityStop, Image, VignetteNames, VignetteShortNames, CountryNames, CountryCode, InvoiceDocumentGuid, InvoiceDocumentId) values (" + row + ")"));
+            return token;
+        }
+
+        /// <summary>Puts vignettes into the database as a page does, and goes home.</summary>
+        protected static void AddVignettes(params string[] rows)
+        {
+            OpenWeb();
+            Insert(rows);
             Bridge.navigateHome();
             WaitFor<MainActivity>();
             Settle();

@@ -20,18 +20,12 @@ namespace brabeRex.Tests
     /// </summary>
     public class BridgeTests : AppTest
     {
-        private static void OpenWeb()
-        {
-            Start();
-            Tap(Resource.Id.btnMessage);
-            WaitFor<WebActivity>();
-        }
-
         private static string LastScript() => Host.Run(() => Web.Scripts.LastOrDefault());
 
         [Fact]
         public void DeviceAndAppFacts()
         {
+            Start();
             OpenWeb();
             Assert.Equal("9", Bridge.GetOSVersionSync());
             Assert.Equal("EN", Bridge.GetOSLanguageSync());
@@ -56,8 +50,7 @@ namespace brabeRex.Tests
             Host.Run(() => View<Spinner>(Resource.Id.language).PerformItemClick(null, 1, 1));
             Tap(Resource.Id.btnSave);
             WaitFor<MainActivity>();
-            Tap(Resource.Id.btnMessage);
-            WaitFor<WebActivity>();
+            OpenWeb();
             Assert.Equal("DE", Bridge.GetOSLanguageSync());
             Assert.Equal("tablet", Bridge.getDeviceCategory());
         }
@@ -69,8 +62,7 @@ namespace brabeRex.Tests
         {
             Start();
             BraberexApplication.Container.Resolve<IUserService>().SavePhoneNumber(number);
-            Tap(Resource.Id.btnMessage);
-            WaitFor<WebActivity>();
+            OpenWeb();
             Bridge.saveUserEmail("ana@example.com");
             var user = JObject.Parse(Bridge.getUserInfo());
             Assert.Equal(shown, (string)user["phoneNumber"]);
@@ -80,6 +72,7 @@ namespace brabeRex.Tests
         [Fact]
         public void AlertsShowAndAModalOneWithTheFinishCallbackGoesHome()
         {
+            Start();
             OpenWeb();
             Bridge.showAlert("Saved", "Your vignette is stored.");
             Settle();
@@ -100,6 +93,7 @@ namespace brabeRex.Tests
         [InlineData("Cancel", "javascript:(reject())")]
         public void ConfirmationAnswersThePageWithTheChosenCallback(string button, string script)
         {
+            Start();
             OpenWeb();
             Bridge.confirmationAlert("<b>Delete</b>", "Delete <i>LJ&nbsp;123</i>?", "accept", "reject");
             Assert.True(Host.WaitFor(() => Host.Dialogs.Count == 1));
@@ -112,6 +106,7 @@ namespace brabeRex.Tests
         [Fact]
         public void TheLocalDatabaseAnswersTheToken()
         {
+            Start();
             OpenWeb();
             var token = Bridge.connectSync();
             Assert.Equal(token, Bridge.connectSync());
@@ -130,6 +125,7 @@ namespace brabeRex.Tests
         [InlineData(true, true, "true")]
         public void TheExtensionFlagFollowsTheSettings(bool extension, bool fullFeature, string answer)
         {
+            Start();
             OpenWeb();
             var settings = BraberexApplication.Container.Resolve<IApplicationSettingsService>();
             settings.ExtensionEnabled = extension;
@@ -140,6 +136,7 @@ namespace brabeRex.Tests
         [Fact]
         public void ProgressShowsAndHides()
         {
+            Start();
             OpenWeb();
             Bridge.showProgressDialogSync("Wait", "Loading");
             Assert.True(Host.WaitFor(() => View<ProgressBar>(Resource.Id.webProgress).Visibility == ViewStates.Visible));
@@ -155,6 +152,7 @@ namespace brabeRex.Tests
         [InlineData("3/5/2024", "3/1/2024", "3/31/2024", "2024-04-20", "3/31/2024")]
         public void TheDatePickerAnswersInTheCultureOfTheGivenDate(string date, string min, string max, string chosen, string answer)
         {
+            Start();
             OpenWeb();
             Bridge.showDatePicker(date, min, max, "setDate");
             Assert.True(Host.WaitFor(() => Host.DatePicker != null));
@@ -167,6 +165,7 @@ namespace brabeRex.Tests
         [Fact]
         public void CancellingTheDatePickerAnswersTheOriginalDate()
         {
+            Start();
             OpenWeb();
             Bridge.showDatePicker("5. 3. 2024", "1. 3. 2024", "31. 3. 2024", "setDate");
             Assert.True(Host.WaitFor(() => Host.DatePicker != null));
@@ -177,6 +176,7 @@ namespace brabeRex.Tests
         [Fact]
         public void OfflineAPdfOpensFromTheKeptCopyOrIsUnavailable()
         {
+            Start();
             OpenWeb();
             Host.Connection = null;
             var files = Environment.GetFolderPath(Environment.SpecialFolder.Personal);

@@ -139,11 +139,8 @@ namespace brabeRex.Tests
         public void OkFromTheWebScreenRefreshesTheListAndBackDoesNot()
         {
             Start();
-            Tap(Resource.Id.btnMessage);
-            WaitFor<WebActivity>();
-            var token = Bridge.connectSync();
-            Bridge.executeQuerySync(token, CreateVignettes);
-            Bridge.executeQuerySync(token, "insert into braberexDB (VignetteId, VignetteType, LicensePlateNumber, Price, ValidityStart, ValidityStop, Image, VignetteNames, VignetteShortNames, CountryNames, CountryCode, InvoiceDocumentGuid, InvoiceDocumentId) values (" + Vignette(1, "LJ 1", "31.12.2099") + ")");
+            OpenWeb();
+            Insert(Vignette(1, "LJ 1", "31.12.2099"));
             Host.Run(() => Host.Top.OnBackPressed());
             WaitFor<MainActivity>();
             Settle();

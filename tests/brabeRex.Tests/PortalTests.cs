@@ -54,12 +54,6 @@ namespace brabeRex.Tests
             Host.Top.FindViewById<ListView>(Resource.Id.list_slidermenu).Children
                 .Any(r => r.FindViewById<TextView>(Resource.Id.title).Text == title));
 
-        private static void OpenWeb()
-        {
-            Tap(Resource.Id.btnMessage);
-            WaitFor<WebActivity>();
-        }
-
         [Fact]
         public void TheEnvironmentComesFromTheProvidersForThePhoneNumber()
         {
@@ -142,9 +136,8 @@ namespace brabeRex.Tests
         public void TheInvoiceOpensFromItsRecordedDocumentElseAlertsWhenExpiredOrOffline()
         {
             Start();
-            AddVignettes(Vignette(1, "LJ 1", "31.12.2099"), Vignette(2, "LJ 2", "01.01.2020"), Vignette(3, "LJ 3", "31.12.2099"));
             OpenWeb();
-            var token = Bridge.connectSync();
+            var token = Insert(Vignette(1, "LJ 1", "31.12.2099"), Vignette(2, "LJ 2", "01.01.2020"), Vignette(3, "LJ 3", "31.12.2099"));
             Bridge.executeQuerySync(token, "create table braberexDocument (localID integer primary key, invoiceDocumentId integer, invoiceDocumentGuid text, fileName text)");
             Bridge.executeQuerySync(token, "insert into braberexDocument (invoiceDocumentId, invoiceDocumentGuid, fileName) values (1, 'guid-1', 'invoice-1.pdf')");
             File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "invoice-1.pdf"), "%PDF");
