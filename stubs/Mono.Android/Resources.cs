@@ -51,11 +51,13 @@ namespace Android.Content.Res
         private readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         private readonly Dictionary<string, Dictionary<string, XElement>> values = new Dictionary<string, Dictionary<string, XElement>>();
         private readonly string root;
+        private readonly string[] folders;
 
         /// <summary>Reads the ids of the app's Resource class and every values folder.</summary>
         internal Resources(Assembly app, string appDir)
         {
             root = Path.Combine(appDir, "Resources");
+            folders = Directory.GetDirectories(root).Select(Path.GetFileName).ToArray();
             var designer = app.GetCustomAttribute<Runtime.ResourceDesignerAttribute>();
             foreach (var type in app.GetType(designer.FullName).GetNestedTypes())
             {
@@ -94,9 +96,8 @@ namespace Android.Content.Res
         }
 
         /// <summary>Folders of a kind whose qualifiers fit the device, best first: language, then width.</summary>
-        internal IEnumerable<string> Folders(string kind) => Directory.GetDirectories(root, kind + "*")
-            .Select(Path.GetFileName)
-            .Where(d => d.Split('-').Skip(1).All(Fits))
+        internal IEnumerable<string> Folders(string kind) => folders
+            .Where(d => d.Split('-')[0] == kind && d.Split('-').Skip(1).All(Fits))
             .OrderBy(d => d.Contains("-sw") ? 1 : d.Contains("-") ? 0 : 2);
 
         private bool Fits(string qualifier) => qualifier.StartsWith("sw") && qualifier.EndsWith("dp")

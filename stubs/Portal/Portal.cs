@@ -59,6 +59,7 @@ public static class Portal
         var status = 200;
         var type = "text/html; charset=utf-8";
         byte[] body;
+        var document = Path.Combine(folder, "documents", $"{Path.GetFileName(request.QueryString["id"])}_{Path.GetFileName(request.QueryString["guid"])}.pdf");
         if (path.EndsWith("/EnvironmentLinkProviderService"))
         {
             type = "text/xml; charset=utf-8";
@@ -76,10 +77,10 @@ public static class Portal
             var flow = Path.Combine(folder, "NewChangeVignetteFlow");
             body = Encoding.UTF8.GetBytes($"{{\"value\":{(File.Exists(flow) && File.ReadAllText(flow).Trim() == "true" ? "true" : "false")}}}");
         }
-        else if (path.EndsWith("/carrie/GetDocument") && File.Exists(Document(folder, request)))
+        else if (path.EndsWith("/carrie/GetDocument") && File.Exists(document))
         {
             type = "application/pdf";
-            body = File.ReadAllBytes(Document(folder, request));
+            body = File.ReadAllBytes(document);
         }
         else if (Pages.Any(path.EndsWith))
         {
@@ -107,7 +108,4 @@ public static class Portal
             : new System.Collections.Generic.List<string[]>();
         return (rows.FirstOrDefault(r => r[1] == telNumber) ?? rows.FirstOrDefault(r => r[1] == "*"))?[2];
     }
-
-    private static string Document(string folder, HttpListenerRequest request) =>
-        Path.Combine(folder, "documents", $"{Path.GetFileName(request.QueryString["id"])}_{Path.GetFileName(request.QueryString["guid"])}.pdf");
 }

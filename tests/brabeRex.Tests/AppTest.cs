@@ -68,6 +68,15 @@ namespace brabeRex.Tests
             Settle();
         }
 
+        /// <summary>Chooses a language in settings and saves.</summary>
+        protected static void ChooseLanguage(int position)
+        {
+            Drawer("Settings");
+            WaitFor<SettingsActivity>();
+            Host.Run(() => View<Spinner>(Resource.Id.language).PerformItemClick(null, position, position));
+            Tap(Resource.Id.btnSave);
+        }
+
         protected static ListView Rows => View<ListView>(Resource.Id.vignettes);
 
         protected static View Row(int position) => Host.Run(() => Rows.GetChildAt(position));

@@ -45,10 +45,7 @@ namespace brabeRex.Tests
         {
             Host.SmallestWidthDp = 720;
             Start();
-            Drawer("Settings");
-            WaitFor<SettingsActivity>();
-            Host.Run(() => View<Spinner>(Resource.Id.language).PerformItemClick(null, 1, 1));
-            Tap(Resource.Id.btnSave);
+            ChooseLanguage(1);
             WaitFor<MainActivity>();
             OpenWeb();
             Assert.Equal("DE", Bridge.GetOSLanguageSync());

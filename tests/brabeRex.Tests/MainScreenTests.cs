@@ -21,14 +21,6 @@ namespace brabeRex.Tests
 {
     public class MainScreenTests : AppTest
     {
-        private static void ChooseLanguage(int position)
-        {
-            Drawer("Settings");
-            WaitFor<SettingsActivity>();
-            Host.Run(() => View<Spinner>(Resource.Id.language).PerformItemClick(null, position, position));
-            Tap(Resource.Id.btnSave);
-        }
-
         private static string[] DrawerTitles() => Host.Run(() =>
         {
             var list = Host.Top.FindViewById<ListView>(Resource.Id.list_slidermenu);
