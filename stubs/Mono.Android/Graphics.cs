@@ -48,12 +48,16 @@ namespace Android.Graphics.Drawables
     public class Drawable : Java.Lang.Object
     {
         public string Name { get; set; }
+        public virtual Drawable Mutate() => this;
     }
 
+    /// <summary>As on a device, drawables of one resource share their state until Mutate.</summary>
     public class GradientDrawable : Drawable
     {
-        public int Color { get; set; }
+        internal int[] State = new int[1];
+        public int Color { get => State[0]; set => State[0] = value; }
         public void SetColor(int argb) => Color = argb;
+        public override Drawable Mutate() { State = new[] { Color }; return this; }
     }
 }
 
@@ -67,6 +71,7 @@ namespace Android.Text
     {
         private readonly string text;
         public SpannableString(string text) { this.text = text; }
+        public SpannableString(Java.Lang.ICharSequence text) { this.text = text.ToString(); }
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) { }
         public override string ToString() => text;
     }

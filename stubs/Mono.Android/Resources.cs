@@ -135,6 +135,8 @@ namespace Android.Content.Res
         public int GetIdentifier(string name, string defType, string defPackage) =>
             defPackage == "android" || !ids.TryGetValue(defType + "/" + name, out var id) ? 0 : id;
 
+        private readonly Dictionary<int, int[]> shapes = new Dictionary<int, int[]>();
+
         /// <summary>A &lt;shape&gt; is a GradientDrawable with its solid colour; any other drawable is plain.</summary>
         public Drawable GetDrawable(int id)
         {
@@ -142,7 +144,8 @@ namespace Android.Content.Res
             if (!file.EndsWith(".xml")) return new Drawable { Name = NameOf(id) };
             var shape = XElement.Load(file);
             var color = (string)shape.Element("solid")?.Attribute(Host.AndroidNs + "color");
-            return new GradientDrawable { Name = NameOf(id), Color = color == null ? 0 : Graphics.Color.ParseColor(color) };
+            if (!shapes.TryGetValue(id, out var state)) shapes[id] = state = new[] { color == null ? 0 : (int)Graphics.Color.ParseColor(color) };
+            return new GradientDrawable { Name = NameOf(id), State = state };
         }
     }
 }

@@ -108,10 +108,10 @@ namespace brabeRex.Tests
             var token = Bridge.connectSync();
             Assert.Equal(token, Bridge.connectSync());
             Assert.Equal("OK", Bridge.executeQuerySync(token, "create table notes (id integer, text text)"));
-            Assert.Equal("OK", Bridge.executeQuerySync(token, "insert into notes values (1, 'a'), (2, 'b')"));
+            Assert.Equal("OK", Bridge.executeQuerySync(token, "insert into notes values (1, 'a'), (2, 'say \"hi\"')"));
             Assert.Contains("no such table: missing", Bridge.executeQuerySync(token, "insert into missing values (1)"));
             Assert.Equal("Token is invalid", Bridge.executeQuerySync("nope", "delete from notes"));
-            Assert.Equal("[{\"id\": \"1\",\"text\": \"a\"},{\"id\": \"2\",\"text\": \"b\"}]", Bridge.executeSelectQuerySync(token, "select * from notes"));
+            Assert.Equal("[{\"id\": \"1\",\"text\": \"a\"},{\"id\": \"2\",\"text\": \"say \\\"hi\\\"\"}]", Bridge.executeSelectQuerySync(token, "select * from notes"));
             Assert.Equal("Token is invalid", Bridge.executeSelectQuerySync("nope", "select * from notes"));
             Assert.Equal("Query is invalid", Bridge.executeSelectQuerySync(token, "select * from missing"));
         }

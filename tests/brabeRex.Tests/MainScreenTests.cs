@@ -47,7 +47,8 @@ namespace brabeRex.Tests
         public void TheListShowsEachStoredVignette()
         {
             Start();
-            AddVignettes(Vignette(1, "LJ 123", "31.12.2099"), Vignette(2, "KR 7", "2020-01-01", "Car with trailer", "10/D"));
+            // The second vignette has no image stored (NULL).
+            AddVignettes(Vignette(1, "LJ 123", "31.12.2099"), Vignette(2, "KR 7", "2020-01-01", "Car with trailer", "10/D").Replace(", '',", ", NULL,"));
             Assert.Equal(ViewStates.Visible, View<ListView>(Resource.Id.vignettes).Visibility);
             Assert.Equal("2", Text(Resource.Id.labelVignettePartCount));
             Host.Run(() =>

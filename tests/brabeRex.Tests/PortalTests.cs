@@ -115,11 +115,14 @@ namespace brabeRex.Tests
         public void TheInvoiceIsDownloadedCachedAndOpened()
         {
             File.WriteAllText(Path.Combine(folder, "documents", "7_guid-7.pdf"), "%PDF-1.4 invoice");
+            File.WriteAllText(Path.Combine(folder, "documents", "8_guid-8.pdf"), "%PDF-1.4 other");
             Start();
-            AddVignettes(Vignette(7, "LJ 7", "31.12.2099"));
-            ContextItem(0, 0);
+            AddVignettes(Vignette(7, "LJ 7", "31.12.2099"), Vignette(8, "LJ 8", "31.12.2099"));
+            ContextItem(1, 0);
             Assert.True(Host.WaitFor(() => Host.Intents.Count == 1));
-            var view = Host.Intents[0].ChosenIntent;
+            ContextItem(0, 0);
+            Assert.True(Host.WaitFor(() => Host.Intents.Count == 2));
+            var view = Host.Intents[1].ChosenIntent;
             Assert.Equal("content://com.braberex.fileprovider/files/Z3VpZC03.pdf", view.Data.ToString());
             Assert.Equal("application/pdf", view.Type);
             var files = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -128,7 +131,7 @@ namespace brabeRex.Tests
             File.Delete(Path.Combine(folder, "documents", "7_guid-7.pdf"));
             Host.Connection = null;
             ContextItem(0, 0);
-            Assert.Equal(2, Host.Intents.Count);
+            Assert.Equal(3, Host.Intents.Count);
             Assert.Null(Dialog);
         }
 
@@ -139,7 +142,7 @@ namespace brabeRex.Tests
             OpenWeb();
             var token = Insert(Vignette(1, "LJ 1", "31.12.2099"), Vignette(2, "LJ 2", "01.01.2020"), Vignette(3, "LJ 3", "31.12.2099"));
             Bridge.executeQuerySync(token, "create table braberexDocument (localID integer primary key, invoiceDocumentId integer, invoiceDocumentGuid text, fileName text)");
-            Bridge.executeQuerySync(token, "insert into braberexDocument (invoiceDocumentId, invoiceDocumentGuid, fileName) values (1, 'guid-1', 'invoice-1.pdf')");
+            Bridge.executeQuerySync(token, "insert into braberexDocument (invoiceDocumentId, invoiceDocumentGuid, fileName) values (3, 'guid-3', NULL), (1, 'guid-1', 'invoice-1.pdf')");
             File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "invoice-1.pdf"), "%PDF");
             Bridge.navigateHome();
             WaitFor<MainActivity>();

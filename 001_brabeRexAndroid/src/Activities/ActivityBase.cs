@@ -332,8 +332,8 @@ namespace brabeRex.Android.Activities
                 var titleView = (TextView)alertDialog.Window.DecorView.FindViewById(alertTitle);
                 var textId = res.GetIdentifier("message", "id", "android");
                 var tv = (TextView)alertDialog.Window.DecorView.FindViewById(textId);
-                // The span is built from the text the dialog already shows, which is the spanned
-                // message set above.
+                // The span is built on the text the dialog already shows, which is the spanned
+                // message set above, so its formatting is kept.
                 AddClickableSpan(tv, tv.Text, action);
             });
             return tcs.Task;
@@ -341,7 +341,7 @@ namespace brabeRex.Android.Activities
 
         private void AddClickableSpan(TextView textView, string text, Action action)
         {
-            var textSpan = new SpannableString(text);
+            var textSpan = new SpannableString(textView.TextFormatted);
 
 
             var myClickableSpan = new MyClickableSpan();
@@ -509,7 +509,7 @@ namespace brabeRex.Android.Activities
                     if (System.IO.File.Exists(filePath))
                     {
                         // The old copy is removed before downloading, so a failed download leaves
-                        // no cached file behind.
+                        // no cached file behind; the user is told it failed.
                         System.IO.File.Delete(filePath);
                     }
                     try
@@ -531,6 +531,7 @@ namespace brabeRex.Android.Activities
                     catch (Exception ex)
                     {
                         HideProgressBar();
+                        ShowAlert(GetString(Resource.String.title_downloads_page_download_unavilable), GetString(Resource.String.no_internet_documents), null);
                     }
                 });
             }

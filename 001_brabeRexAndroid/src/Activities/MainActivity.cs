@@ -299,7 +299,7 @@ namespace brabeRex.Android.Activities
                 // The database is chosen by the selected app setting, so the connection is made
                 // again before each read.
                 DbService.Connect(Settings.SelectedNanoApp);
-                var vignettes = DbService.GetVignettes();
+                var vignettes = DbService.GetVignettes() ?? new List<VignetteItem>();
                 ListView listview = FindViewById<ListView>(Resource.Id.vignettes);
                 VignettesAdapter = new VignetteListAdapter(this, vignettes);
 
@@ -401,10 +401,13 @@ namespace brabeRex.Android.Activities
                                 try
                                 {
                                     ShowProgressBar();
-                                    client.OpenRead(completeUrl);
                                     var fileData = await client.DownloadDataTaskAsync(completeUrl);
                                     System.IO.File.WriteAllBytes(fileUri.Path, fileData);
                                     Show(new File(fileUri.Path));
+                                }
+                                catch (Exception)
+                                {
+                                    ShowAlert(GetString(Resource.String.title_downloads_page_download_unavilable), GetString(Resource.String.no_internet_documents), null);
                                 }
                                 finally
                                 {

@@ -190,7 +190,7 @@ namespace brabeRex.Android.Adapters
         /// </summary>
         private string GetLocalizedString(string json, string countryCode)
         {
-            var localizatioCollection = JsonConvert.DeserializeObject<LocalizationCollection>(json);
+            var localizatioCollection = JsonConvert.DeserializeObject<LocalizationCollection>(json ?? string.Empty);
             if (localizatioCollection != null)
             {
                 if (localizatioCollection.List != null)
@@ -221,9 +221,9 @@ namespace brabeRex.Android.Adapters
             convertView.FindViewById<RelativeLayout>(Resource.Id.backgroundRelativeLayout).SetBackgroundResource(Resource.Drawable.vignette_background);
 
             // The cast only holds while vignette_background is a shape drawable. The resource is
-            // set again first so the colour is applied to a fresh background.
+            // set again first, and mutated so the colour applies to this row's background alone.
             GradientDrawable backgroundDrawable =
-                (GradientDrawable)convertView.FindViewById<RelativeLayout>(Resource.Id.backgroundRelativeLayout).Background;
+                (GradientDrawable)convertView.FindViewById<RelativeLayout>(Resource.Id.backgroundRelativeLayout).Background.Mutate();
 
             // Color of background by validity period
             switch (GetLocalizedString(item.VignetteShortNames, "EN"))

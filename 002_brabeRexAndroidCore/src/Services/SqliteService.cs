@@ -86,6 +86,7 @@ namespace brabeRex.Android.Core.Services
                                     var item = new VignetteItem();
                                     for (int i = 0; i < reader.FieldCount; i++)
                                     {
+                                        if (reader.IsDBNull(i)) continue;
                                         switch (reader.GetName(i))
                                         {
                                             case "LocalID":
@@ -172,6 +173,7 @@ namespace brabeRex.Android.Core.Services
                                     var item = new InvoiceDocument();
                                     for (int i = 0; i < reader.FieldCount; i++)
                                     {
+                                        if (reader.IsDBNull(i)) continue;
                                         switch (reader.GetName(i))
                                         {
                                             case "localID":
@@ -321,7 +323,7 @@ namespace brabeRex.Android.Core.Services
 
                                     for (var i = 0; i < reader.FieldCount; i++)
                                     {
-                                        jSonFormatedObject += "\"" + reader.GetName(i) + "\": \"" + reader[i] + "\"";
+                                        jSonFormatedObject += "\"" + reader.GetName(i) + "\": " + Newtonsoft.Json.JsonConvert.ToString(reader[i].ToString());
                                         if (i != (reader.FieldCount - 1))
                                         {
                                             jSonFormatedObject += ",";
