@@ -345,7 +345,7 @@ namespace brabeRex.Android.Activities
                 case 0:
                     // The cached file name is the Base64 of the UTF-8 invoice GUID plus ".pdf".
                     // For example, a GUID of "ab" gives "YWI=.pdf".
-                    var fileName = $"{Convert.ToBase64String(Encoding.UTF8.GetBytes(VignettesAdapter[info.Position].InvoiceDocumentGuid))}.pdf";
+                    var fileName = $"{Convert.ToBase64String(Encoding.UTF8.GetBytes(VignettesAdapter[info.Position].InvoiceDocumentGuid ?? string.Empty))}.pdf";
                     var fileUri = Uri.FromFile(new File(Path.Combine(FilesDir.AbsolutePath, fileName)));
 
                     // The invoice is looked up in this order: a cached download, then a document
