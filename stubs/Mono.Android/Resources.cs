@@ -142,9 +142,11 @@ namespace Android.Content.Res
         {
             var file = FileOf("drawable", id);
             if (!file.EndsWith(".xml")) return new Drawable { Name = NameOf(id) };
-            var shape = XElement.Load(file);
-            var color = (string)shape.Element("solid")?.Attribute(Host.AndroidNs + "color");
-            if (!shapes.TryGetValue(id, out var state)) shapes[id] = state = new[] { color == null ? 0 : (int)Graphics.Color.ParseColor(color) };
+            if (!shapes.TryGetValue(id, out var state))
+            {
+                var color = (string)XElement.Load(file).Element("solid")?.Attribute(Host.AndroidNs + "color");
+                shapes[id] = state = new[] { color == null ? 0 : (int)Graphics.Color.ParseColor(color) };
+            }
             return new GradientDrawable { Name = NameOf(id), State = state };
         }
     }
