@@ -30,7 +30,7 @@ namespace brabeRex.Android.Core.Services
             {
                 return new EnvironmentLinkProviderService
                 {
-                    Url = EnvironmentLinkProvidersUrls[CurrentEnvironmentLinkProviderUrl]
+                    Url = EnvironmentLinkProvidersUrls[CurrentEnvironmentLinkProviderIndex]
                 };
             });
 
@@ -43,7 +43,7 @@ namespace brabeRex.Android.Core.Services
         private Dictionary<string, EnvironmentModel> BaseUrl { get; set; }
         public string CurrentEnvironment { get; private set; }
         private List<string> EnvironmentLinkProvidersUrls { get; set; }
-        private int CurrentEnvironmentLinkProviderUrl { get; set; }
+        private int CurrentEnvironmentLinkProviderIndex { get; set; }
 
         /// <summary>
         /// create url to purchase page
@@ -96,16 +96,16 @@ namespace brabeRex.Android.Core.Services
             return "file:///android_asset/inbox-view.html";
         }
 
-        public string GetInformationUlr(IUiCommands uiCommands)
+        public string GetInformationUrl(IUiCommands uiCommands)
         {
             return "file:///android_asset/info.html";
         }
-        public string GetTermsUlr(IUiCommands uiCommands)
+        public string GetTermsUrl(IUiCommands uiCommands)
         {
             return "file:///android_asset/terms.html";
         }
 
-        public string GetHelpUlr(IUiCommands uiCommands)
+        public string GetHelpUrl(IUiCommands uiCommands)
         {
             return "file:///android_asset/help.html";
         }
@@ -141,18 +141,18 @@ namespace brabeRex.Android.Core.Services
                 {
                     try
                     {
-                        CurrentEnvironmentLinkProviderUrl = 0;
-                        LinkService.Value.Url = EnvironmentLinkProvidersUrls[CurrentEnvironmentLinkProviderUrl];
+                        CurrentEnvironmentLinkProviderIndex = 0;
+                        LinkService.Value.Url = EnvironmentLinkProvidersUrls[CurrentEnvironmentLinkProviderIndex];
                         string[] urlParams = null;
                         while (urlParams == null)
                         {
                             urlParams = GetEnvironmentLink(LinkService, tn);
-                            if (urlParams != null || CurrentEnvironmentLinkProviderUrl >= EnvironmentLinkProvidersUrls.Count - 1)
+                            if (urlParams != null || CurrentEnvironmentLinkProviderIndex >= EnvironmentLinkProvidersUrls.Count - 1)
                             {
                                 break;
                             }
-                            CurrentEnvironmentLinkProviderUrl++;
-                            LinkService.Value.Url = EnvironmentLinkProvidersUrls[CurrentEnvironmentLinkProviderUrl];
+                            CurrentEnvironmentLinkProviderIndex++;
+                            LinkService.Value.Url = EnvironmentLinkProvidersUrls[CurrentEnvironmentLinkProviderIndex];
                         }
 
                         int loopControl = 0;

@@ -218,10 +218,10 @@ namespace brabeRex.Android.Activities
                 this.loadUrl = loadUrl;
             }
 
-            public void OnDateSet(DatePickerDialog p0, int p1, int p2, int p3)
+            public void OnDateSet(DatePickerDialog view, int year, int monthOfYear, int dayOfMonth)
             {
-                // p2 is the zero-based month from the picker; adding 1 turns 0 back into January.
-                var date = new DateTime(p1, p2 + 1, p3);
+                // monthOfYear is zero-based in the picker; adding 1 turns 0 back into January.
+                var date = new DateTime(year, monthOfYear + 1, dayOfMonth);
                 var dateString = DateTimeHelper.ConvertDateTimeToDate(date, culture);
                 // The page gets the date as a quoted string, for example
                 // "javascript:(setDate('05/03/2024'))" for a callback named setDate.
@@ -384,7 +384,7 @@ namespace brabeRex.Android.Activities
             return this;
         }
 
-        public void OnDateSet(DatePickerDialog p0, int p1, int p2, int p3)
+        public void OnDateSet(DatePickerDialog view, int year, int monthOfYear, int dayOfMonth)
         {
         }
 

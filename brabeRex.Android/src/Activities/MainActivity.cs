@@ -149,11 +149,11 @@ namespace brabeRex.Android.Activities
                     }
                     else if (title == GetString(Resource.String.informacije_o_izdajatelju))
                     {
-                        BrowseTo(UrlService.GetInformationUlr(this));
+                        BrowseTo(UrlService.GetInformationUrl(this));
                     }
                     else if (title == GetString(Resource.String.pomoc_title))
                     {
-                        BrowseTo(UrlService.GetHelpUlr(this));
+                        BrowseTo(UrlService.GetHelpUrl(this));
                     }
                     else if (title == GetString(Resource.String.settings))
                     {
@@ -506,7 +506,7 @@ namespace brabeRex.Android.Activities
             }
         }
         
-        private async Task RequestContactsPermissions()
+        private async Task RequestPhoneStatePermissions()
         {
             // When Android asks for a rationale, the permission is requested only after the user
             // confirms. The grant is handled in OnRequestPermissionsResult.

@@ -9,27 +9,27 @@ namespace brabeRex.Core.Interfaces
     {
         string CurrentEnvironment { get; }
 
-        string GetPurchaseUrl(IUiCommands uiCommads);
+        string GetPurchaseUrl(IUiCommands uiCommands);
 
-        string GetCheckUrl(IUiCommands uiCommads);
+        string GetCheckUrl(IUiCommands uiCommands);
 
-        string GetClaimUrl(IUiCommands uiCommads);
+        string GetClaimUrl(IUiCommands uiCommands);
 
-        string GetAddVignetteUrl(IUiCommands uiCommads);
+        string GetAddVignetteUrl(IUiCommands uiCommands);
 
-        string GetCorrectionUrl(IUiCommands uiCommads);
+        string GetCorrectionUrl(IUiCommands uiCommands);
 
-        string GetShowMessagesUrl(IUiCommands uiCommads);
+        string GetShowMessagesUrl(IUiCommands uiCommands);
 
-        string GetInformationUlr(IUiCommands uiCommads);
+        string GetInformationUrl(IUiCommands uiCommands);
 
-        string GetTermsUlr(IUiCommands uiCommads);
+        string GetTermsUrl(IUiCommands uiCommands);
 
-        string GetHelpUlr(IUiCommands uiCommads);
+        string GetHelpUrl(IUiCommands uiCommands);
 
-        string GetErrorUrl(IUiCommands uiCommads);
+        string GetErrorUrl(IUiCommands uiCommands);
 
-        string GetMobileUrl(IUiCommands uiCommads);
+        string GetMobileUrl(IUiCommands uiCommands);
 
         /// <summary>
         /// Raised when the change-vignette flow setting changes.
