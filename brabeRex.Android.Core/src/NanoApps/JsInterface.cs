@@ -89,8 +89,7 @@ namespace brabeRex.Android.Core.NanoApps
         [JavascriptInterface]
         public string GetOSVersionSync()
         {
-            var os_version = Build.VERSION.Release;
-            return os_version;
+            return Build.VERSION.Release;
         }
 
         [Export]
@@ -156,8 +155,7 @@ namespace brabeRex.Android.Core.NanoApps
                 userInfo.PhoneNumber = string.Empty;
             }
 
-            var jsonData = JsonConvert.SerializeObject(userInfo);
-            return jsonData;
+            return JsonConvert.SerializeObject(userInfo);
         }
 
         [Export]
@@ -257,8 +255,7 @@ namespace brabeRex.Android.Core.NanoApps
         [JavascriptInterface]
         public string executeQuerySync(string DBToken, string query)
         {
-            var result = DbService.ExecuteQuery(DBToken, query);
-            return result;
+            return DbService.ExecuteQuery(DBToken, query);
         }
 
         [Export]

@@ -52,7 +52,7 @@ namespace brabeRex.Android.Core.Services
         /// <summary>
         /// Gets event path for nano aps.
         /// </summary>
-        public string NanoAppsPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+        public string NanoAppsPath => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
         /// <summary>
         /// Gets the selected nano appname.

@@ -68,8 +68,7 @@ namespace brabeRex.Android.Core.Services
         /// </summary>
         public string GetClaimUrl(IUiCommands uiCommands)
         {
-            string url = string.Empty;
-            url = GetBaseUrl(uiCommands);
+            string url = GetBaseUrl(uiCommands);
             return !string.IsNullOrEmpty(url) ? (string.Format("{0}/claim/", url)) : null;
         }
 
@@ -123,8 +122,7 @@ namespace brabeRex.Android.Core.Services
         public event EventHandler<EventArgs> NewChangeVignetteFlowEvent;
         protected void OnNewChangeVignetteFlowChanged()
         {
-            EventHandler<EventArgs> handler = NewChangeVignetteFlowEvent;
-            handler?.Invoke(this, new EventArgs());
+            NewChangeVignetteFlowEvent?.Invoke(this, new EventArgs());
         }
 
         /// <summary>

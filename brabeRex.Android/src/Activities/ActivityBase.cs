@@ -168,8 +168,6 @@ namespace brabeRex.Android.Activities
                 alertDialog.SetButton((int)DialogButtonType.Positive, GetString(Resource.String.lable_ok), (sender, e) => { okAction(); });
 
                 alertDialog.Show();
-                var alertTitle = alertDialog.Context.Resources.GetIdentifier("alertTitle", "id", "android");
-                var titleView = (TextView)alertDialog.Window.DecorView.FindViewById(alertTitle);
             });
 
         }
@@ -297,8 +295,6 @@ namespace brabeRex.Android.Activities
                 });
 
                 alertDialog.Show();
-                var alertTitle = alertDialog.Context.Resources.GetIdentifier("alertTitle", "id", "android");
-                var titleView = (TextView)alertDialog.Window.DecorView.FindViewById(alertTitle);
 
             });
             return tcs.Task;
@@ -328,8 +324,6 @@ namespace brabeRex.Android.Activities
 
                 alertDialog.Show();
                 var res = alertDialog.Context.Resources;
-                var alertTitle = res.GetIdentifier("alertTitle", "id", "android");
-                var titleView = (TextView)alertDialog.Window.DecorView.FindViewById(alertTitle);
                 var textId = res.GetIdentifier("message", "id", "android");
                 var tv = (TextView)alertDialog.Window.DecorView.FindViewById(textId);
                 // The span is built on the text the dialog already shows, which is the spanned
