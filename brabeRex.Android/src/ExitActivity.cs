@@ -26,7 +26,7 @@ namespace brabeRex.Android
                     Process.KillProcess(Process.MyPid());
                     // FinishAndRemoveTask exists only from API 21, so older devices fall back to
                     // Finish.
-                    if ((int)Build.VERSION.SdkInt >= 21)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                         FinishAndRemoveTask();
                     else
                         Finish();

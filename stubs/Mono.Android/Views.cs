@@ -189,9 +189,11 @@ namespace Android.Views
 
 namespace Android.Views.InputMethods
 {
+    public enum HideSoftInputFlags { None = 0 }
+
     public class InputMethodManager : Java.Lang.Object
     {
-        public bool HideSoftInputFromWindow(OS.IBinder windowToken, int flags) => false;
+        public bool HideSoftInputFromWindow(OS.IBinder windowToken, HideSoftInputFlags flags) => false;
     }
 }
 

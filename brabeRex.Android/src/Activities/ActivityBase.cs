@@ -144,7 +144,7 @@ namespace brabeRex.Android.Activities
                     return;
                 }
                 InputMethodManager inputMethodManager = (InputMethodManager)GetSystemService(InputMethodService);
-                inputMethodManager.HideSoftInputFromWindow(CurrentFocus.WindowToken, 0);
+                inputMethodManager.HideSoftInputFromWindow(CurrentFocus.WindowToken, HideSoftInputFlags.None);
             });
         }
 
