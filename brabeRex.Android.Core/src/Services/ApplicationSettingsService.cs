@@ -9,7 +9,6 @@ namespace brabeRex.Android.Core.Services
     using brabeRex.Core.Interfaces;
 
     using System;
-    using System.IO;
     #endregion Using
 
     public class ApplicationSettingsService : IApplicationSettingsService

@@ -323,8 +323,7 @@ namespace brabeRex.Android.Activities
                 });
 
                 alertDialog.Show();
-                var res = alertDialog.Context.Resources;
-                var textId = res.GetIdentifier("message", "id", "android");
+                var textId = alertDialog.Context.Resources.GetIdentifier("message", "id", "android");
                 var tv = (TextView)alertDialog.Window.DecorView.FindViewById(textId);
                 // The span is built on the text the dialog already shows, which is the spanned
                 // message set above, so its formatting is kept.
