@@ -303,8 +303,7 @@ namespace brabeRex.Android.Activities
                 ListView listview = FindViewById<ListView>(Resource.Id.vignettes);
                 VignettesAdapter = new VignetteListAdapter(this, vignettes);
 
-                if (vignettes != null)
-                    FindViewById<TextView>(Resource.Id.labelVignettePartCount).Text = vignettes.Count.ToString();
+                FindViewById<TextView>(Resource.Id.labelVignettePartCount).Text = vignettes.Count.ToString();
 
                 listview.Adapter = VignettesAdapter;
 
